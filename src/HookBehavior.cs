@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class HookBehavior : MonoBehaviour {
+
+	void OnDespawned(){
+		Destroy (gameObject.GetComponent<HookBehavior> ());
+	}
+}

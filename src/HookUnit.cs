@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class HookUnit : MonoBehaviour {
+
+	public Unit unit;
+
+	void OnDespawned(){
+		Destroy (gameObject.GetComponent<HookUnit> ());
+	}
+}

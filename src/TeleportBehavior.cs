@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TeleportBehavior : MonoBehaviour {
+
+	void OnDespawned(){
+		Destroy (gameObject.GetComponent<TeleportBehavior> ());
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ThrowBombBehavior : MonoBehaviour {
+
+	void OnDespawned(){
+		Destroy (gameObject.GetComponent<ThrowBombBehavior> ());
+	}
+}
