@@ -310,9 +310,11 @@ public class GameTests
 		Unit melee = Arrange(gc, 0, 4, (Unit.UnitType.enemyMelee, 1, 4))[0];
 		melee.StartCoroutine(melee.stunUnit.CoToggleStun(melee, true));
 		EngineLoop.RunUntilIdle();
+		Assert.Equal("stun", melee.SWF.sequence);
 
 		Turn(gc, Left);
 		Assert.False(melee.isStunned);
+		Assert.Equal("idle", melee.SWF.sequence);
 		Assert.Equal(3, Health(gc));
 		Turn(gc, Left);
 		Assert.Equal(2, Health(gc));
