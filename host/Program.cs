@@ -59,14 +59,13 @@ public static class Program
 
 	static void Print(GameController gc, Player player)
 	{
-		string[] rows = gc.level.text.Replace("\r", "").Split('\n', StringSplitOptions.RemoveEmptyEntries);
 		var board = new StringBuilder();
 		for (int y = 0; y < gc.gridHeight; y++)
 		{
 			for (int x = 0; x < gc.gridWidth; x++)
 			{
 				Tile tile = gc.grid[x, y];
-				board.Append(tile.unit != null ? Letter(tile.unit) : tile == gc.spawnController.exit ? 'E' : rows[y][x]);
+				board.Append(tile.unit != null ? Letter(tile.unit) : tile == gc.spawnController.exit ? 'E' : tile.sprite.spriteName[0]);
 			}
 			board.AppendLine();
 		}

@@ -73,6 +73,7 @@ public class GameController : MonoBehaviour {
 				tile.x = x;
 				tile.y = y;
 				tile.type = c == '.' ? Tile.Type.free : c == '~' ? Tile.Type.lava : Tile.Type.wall;
+				// The placeholder art is the level's own character.
 				tile.sprite.SetSprite(c.ToString());
 				// Lower rows draw over the rows above them.
 				tile.sprite.SortingOrder = y * 10;

@@ -44,17 +44,10 @@ namespace UnityEngine
 		{
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
-
-		public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
 	}
 
 	public struct Vector4
 	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
 		public static Vector4 zero => new Vector4();
 	}
 
