@@ -72,7 +72,7 @@ public static class Program
 		UIController ui = gc.uiController;
 		var stunned = gc.units.Where(u => u.isStunned).Select(u => $"{u.name} at {u.x},{u.y}").ToList();
 		var mimics = gc.units.Where(u => u.unitType == Unit.UnitType.enemyMimic)
-			.Select(u => $"{u.name} at {u.x},{u.y} shows {(string.IsNullOrEmpty(u.animationController.mimicAbilityIcon.spriteName) ? "none" : u.animationController.mimicAbilityIcon.spriteName)}").ToList();
+			.Select(u => $"{u.name} at {u.x},{u.y} shows {u.animationController.mimicAbilityIcon.spriteName ?? "none"}").ToList();
 		Tile exit = gc.spawnController.exit;
 		board.Append($"health {player.health} | chain {ui.chainMeterShown} | shield {(ui.shieldShown ? "yes" : "no")} | dash button {(ui.dashButtonShown ? "on" : "off")} | action {ui.activeButton}");
 		board.Append($" | stunned: {(stunned.Count == 0 ? "none" : string.Join(", ", stunned))} | mimics: {(mimics.Count == 0 ? "none" : string.Join(", ", mimics))} | exit {exit.x},{exit.y}");
