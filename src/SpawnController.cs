@@ -121,7 +121,7 @@ public class SpawnController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Picks enemy tiles that are free, empty, more than 250 local units from the player and not on
+	/// Picks enemy tiles that are free, empty, more than 250 local units from the player's tile and not on
 	/// a straight wall-free line from the player's tile. It then spawns depth + 3 enemies and
 	/// starts the exit spawn.
 	/// </summary>
@@ -136,9 +136,10 @@ public class SpawnController : MonoBehaviour {
 				if (GC.grid[x,y].type == Tile.Type.free && GC.grid[x,y].unit == null)
 				{
 					// Distance is measured in local positions, not tiles, so how many tiles 250
-					// covers depends on the grid spacing.
+					// covers depends on the grid spacing. It is taken from the player's tile, as the
+					// player itself still stands 3000 units above it.
 					float distance = Vector2.Distance(new Vector2(GC.grid[x,y].transform.localPosition.x, GC.grid[x,y].transform.localPosition.y),
-						new Vector2(GameController.Instance.player.transform.localPosition.x, GameController.Instance.player.transform.localPosition.y));
+						new Vector2(GC.grid[GC.player.x, GC.player.y].transform.localPosition.x, GC.grid[GC.player.x, GC.player.y].transform.localPosition.y));
 					float range = 250;
 					if(distance > range)
 					{

@@ -78,7 +78,7 @@ public class GameTests
 	[Fact]
 	public void NormalLevelSpawnsDepthPlusThreeEnemiesInListOrderOutOfSightAndAnExit()
 	{
-		GameController gc = Play("normal", 7, 2, null);
+		GameController gc = Play("normal", 3, 2, null);
 
 		Assert.Equal(new[] { Unit.UnitType.player, Unit.UnitType.enemyMelee, Unit.UnitType.enemyArcher, Unit.UnitType.enemyBomb, Unit.UnitType.enemyRam, Unit.UnitType.enemyHook },
 			gc.units.Select(u => u.unitType));
@@ -86,6 +86,8 @@ public class GameTests
 		{
 			Assert.Same(unit, gc.grid[unit.x, unit.y].unit);
 		}
+		// More than 250 local units (2.5 tiles) from the player's tile.
+		Assert.All(gc.units.Skip(1), enemy => Assert.True((enemy.x - gc.player.x) * (enemy.x - gc.player.x) + (enemy.y - gc.player.y) * (enemy.y - gc.player.y) > 6.25));
 		foreach ((int dx, int dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
 		{
 			for (int x = gc.player.x + dx, y = gc.player.y + dy; x >= 0 && y >= 0 && x < gc.gridWidth && y < gc.gridHeight && gc.grid[x, y].type != Tile.Type.wall; x += dx, y += dy)
