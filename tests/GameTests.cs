@@ -73,7 +73,7 @@ public class GameTests
 
 	static int Health(GameController gc) => gc.player.GetComponent<Player>().health;
 
-	// Job 1: spawning.
+	// Spawning.
 
 	[Fact]
 	public void NormalLevelSpawnsDepthPlusThreeEnemiesInListOrderOutOfSightAndAnExit()
@@ -125,7 +125,7 @@ public class GameTests
 		Assert.NotNull(gc.spawnController.exit);
 	}
 
-	// Job 2: the player's step and the push.
+	// The player's step and the push.
 
 	[Fact]
 	public void PlayerPushesEnemyOneTileOnAndTheChainMeterPopsUp()
@@ -225,7 +225,7 @@ public class GameTests
 		Assert.Null(gc.grid[0, 4].unit);
 	}
 
-	// Jobs 3 to 7: the enemies' turns. The player stands at the left edge and steps off the grid,
+	// The enemies' turns. The player stands at the left edge and steps off the grid,
 	// which leaves it where it is.
 
 	[Fact]
